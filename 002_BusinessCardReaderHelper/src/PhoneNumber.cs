@@ -33,8 +33,8 @@ namespace BusinessCardReaderHelper
             if (IsCell) { rv += "Cell/"; }
             // Strip the trailing "/" and, if no flag is set, the dangling " (", so "555" alone
             // stays "555" and a work cell number reads "555 (Work/Cell)".
-            rv = rv.TrimEnd();
             rv = rv.TrimEnd('(', '/');
+            rv = rv.TrimEnd();
             if (IsWork || IsHome || IsFax || IsCell) { rv += ")"; }
             return rv;
         }
