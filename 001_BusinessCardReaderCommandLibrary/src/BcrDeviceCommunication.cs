@@ -382,7 +382,7 @@ namespace BusinessCardReaderCommandLibrary
                 {
                     FirmwareUpdateCommand = BcrOperations.CommandFirmwareUpdate.FlashSegment,
                     FirmwareUpdateError = BcrOperations.FirmwareUpdateErrorType.None,
-                    SegmentNumber = BitConverter.GetBytes(segmentNr),
+                    SegmentNumber = Helpers.ReverseByteArray(BitConverter.GetBytes(segmentNr)),
                     SegmentData = segmentData
                 };
 
