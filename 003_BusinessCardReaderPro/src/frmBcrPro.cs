@@ -595,8 +595,8 @@ namespace BusinessCardReaderPro
 
             // name
             sb.AppendLine(string.Format("N;{0}:{1};{2};{3};{4};{5}", prefix, CtcE(data.NameFamilyName, type),
-                                        CtcE(data.NameGivenName, type), "", CtcE(data.NameHonorificSuffix, type),
-                                        CtcE(data.NameHonorificPrefix, type)));
+                                        CtcE(data.NameGivenName, type), "", CtcE(data.NameHonorificPrefix, type),
+                                        CtcE(data.NameHonorificSuffix, type)));
 
             // email
             sb.AppendLine(string.Format("EMAIL:{0}", data.Email));
@@ -614,7 +614,7 @@ namespace BusinessCardReaderPro
             // addresses
             foreach (Address address in data.Addresses)
             {
-                sb.AppendLine(string.Format("ADR;{0}:;;{1};{2};{3};{4}", prefix, CtcE(address.StreetAddress, type),
+                sb.AppendLine(string.Format("ADR;{0}:;;{1};{2};;{3};{4}", prefix, CtcE(address.StreetAddress, type),
                                             CtcE(address.Locality, type), CtcE(address.PostalCode, type),
                                             CtcE(address.CountryName, type)));
             }
@@ -638,7 +638,7 @@ namespace BusinessCardReaderPro
                 else
                     subtype = "WORK";
 
-                sb.AppendLine(string.Format("TEL;{0};{1};{2}", subtype, linetype, number.PhoneNr));
+                sb.AppendLine(string.Format("TEL;{0};{1}:{2}", subtype, linetype, number.PhoneNr));
             }
 
             // vcard end
