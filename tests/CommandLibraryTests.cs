@@ -167,7 +167,7 @@ namespace BusinessCardReader.Tests
             Assert.Equal(128, joined.Length);
 
             var parsed = BcrHidFrame.CreateFrameFromFullData(joined);
-            Assert.Equal(BcrOperations.Command.ReadCard, parsed.Command);
+            Assert.Equal(frame.Bytes, parsed.Bytes);
             Assert.Equal(frame.DataSectionBytes, parsed.DataSectionBytes);
 
             Assert.Null(BcrHidFrame.CreateFrameFromFullData(joined.Take(frame.Bytes.Length - 1).ToArray()));

@@ -17,8 +17,6 @@ namespace BusinessCardReaderCommandLibrary
         private const int HeaderSize = 8;
         private const int MinimumFrameSize = 13;
 
-        public BcrOperations.Command Command { get; private set; }
-
         public byte[] DataSectionBytes { get; private set; }
 
         /// <summary>
@@ -41,7 +39,6 @@ namespace BusinessCardReaderCommandLibrary
 
         private BcrHidFrame(BcrOperations.Command command, byte acknowledge, byte[] data)
         {
-            Command = command;
             DataSectionBytes = data;
 
             var bytes = new List<byte> {SyncByte1, SyncByte2, (byte) command, acknowledge};
