@@ -22,9 +22,9 @@ namespace BusinessCardReaderHelper
         public static void Decompress(string inFile, string outFile)
         {
             GZipStream cmp = new GZipStream(File.OpenRead(inFile), CompressionMode.Decompress);
-            StreamReader sr = new StreamReader(cmp);
-            string contents = sr.ReadToEnd();
-            sr.Close();
+            string contents;
+            using (StreamReader sr = new StreamReader(cmp))
+                contents = sr.ReadToEnd();
 
             // Decompressed text is written as UTF-8 regardless of the original encoding.
             File.WriteAllText(outFile, contents);

@@ -270,15 +270,17 @@ namespace BusinessCardReaderPro
                 }
 
                 // Each scan uses two temporary files: the raw segment bytes go to one and the
-                // decompressed data is written to the other.
+                // decompressed data is written to the other. Both are deleted once read.
                 string targetFileName = Path.GetTempFileName();
                 string temporaryFileName = Path.GetTempFileName();
 
                 File.WriteAllBytes(temporaryFileName, responseData.ToArray());
                 Compressor.Decompress(temporaryFileName, targetFileName);
+                File.Delete(temporaryFileName);
 
                 VCardRdfData data = new VCardRdfData();
                 data.LoadDataFromFile(targetFileName);
+                File.Delete(targetFileName);
 
                 PerformActions(data);
             }
@@ -319,12 +321,12 @@ namespace BusinessCardReaderPro
             #region check header
 
             string[] allLines = File.ReadAllLines(_autoDestinationCsvFile, Encoding.UTF8);
-            // A header line is written when the file is empty or its first line does not start
-            // with the current header. A file that holds other data gets the header appended below
-            // that data.
+            // A header line is written when the file is empty or none of its lines starts with
+            // the current header. A file that holds other data gets the header appended once,
+            // below that data.
             if (allLines.Length == 0)
                 writeHeader = true;
-            else if (!allLines[0].StartsWith(exportHeader))
+            else if (!Array.Exists(allLines, line => line.StartsWith(exportHeader)))
                 writeHeader = true;
 
             #endregion
@@ -362,10 +364,11 @@ namespace BusinessCardReaderPro
             string vCard = CreateVCard(data, type);
 
             // The .vcf extension is added to a fresh temp name so the shell opens the file with
-            // the program registered for contact files. The extensionless temp file is also left
-            // on disk.
+            // the program registered for contact files. The extensionless temp file is deleted;
+            // the .vcf stays for the program that opens it.
             string tmpFile = Path.GetTempFileName() + ".vcf";
             File.WriteAllText(tmpFile, vCard);
+            File.Delete(Path.ChangeExtension(tmpFile, null));
 
             Process.Start(tmpFile);
         }
@@ -527,11 +530,11 @@ namespace BusinessCardReaderPro
             StringBuilder sb = new StringBuilder();
 
             // name
-            sb.Append(string.Format(data.FormattedName + ";" + data.NameFamilyName + ";" + data.NameGivenName + ";" +
+            sb.Append(data.FormattedName + ";" + data.NameFamilyName + ";" + data.NameGivenName + ";" +
                                      data.NameAdditionalName + ";" + data.NameHonorificPrefix + ";" +
                                      data.NameHonorificSuffix + ";" + data.Role + ";" + data.Url + ";" + data.Email +
                                      ";" + data.OrganisationOrganisationName + ";" + data.OrganisationOrganisationUnit +
-                                     ";"));
+                                     ";");
 
             // addresses
             for (int i = 0; i < 3; i++)
