@@ -109,7 +109,7 @@ namespace BusinessCardReaderCommandLibrary
         }
 
         /// <summary>
-        /// Parse messages for receiving data as a callback to HidLibary WinError
+        /// Passes a window message to the reader library, which raises the device and data events
         /// </summary>
         /// <param name="m"></param>
         public void ParseMessages(ref Message m)
@@ -302,17 +302,17 @@ namespace BusinessCardReaderCommandLibrary
             switch (newState)
             {
                 case BcrOperations.SystemStates.Application:
-                    requestedState = 0x01;
+                    requestedState = (byte) BcrOperations.SystemStates.Application;
                     break;
                 case BcrOperations.SystemStates.Bootloader:
-                    requestedState = 0x02;
+                    requestedState = (byte) BcrOperations.SystemStates.Bootloader;
                     break;
                 default:
-                    requestedState = 0x02;
+                    requestedState = (byte) BcrOperations.SystemStates.Bootloader;
                     break;
             }
 
-            var frame = new BcrHidFrame((BcrOperations.Command) (byte) BcrOperations.Command.SetSystemStatus,
+            var frame = new BcrHidFrame(BcrOperations.Command.SetSystemStatus,
                                         new[] {requestedState});
             SendBcrHidFrameGeneric(frame);
         }
@@ -323,7 +323,7 @@ namespace BusinessCardReaderCommandLibrary
 
         public BcrOperations.ResponseReadCardGetCardInfo ExecReadCardGetCardInfo()
         {
-            var frame = ExecuteCommand((BcrOperations.Command) (byte) BcrOperations.Command.ReadCard,
+            var frame = ExecuteCommand(BcrOperations.Command.ReadCard,
                                        new[] {(byte) BcrOperations.SubCommandReadCard.GetCardInfoFromCard});
 
             return BcrOperations.DecodeReadCardGetCardInfo(frame);
@@ -346,7 +346,7 @@ namespace BusinessCardReaderCommandLibrary
             // reversal it goes out high byte first, so segment 258 (0x0102) is sent as 0x01, 0x02.
             var segmentBytes = Helpers.ReverseByteArray(BitConverter.GetBytes(segmentNumber));
 
-            var frame = ExecuteCommand((BcrOperations.Command) (byte) BcrOperations.Command.ReadCard, new[]
+            var frame = ExecuteCommand(BcrOperations.Command.ReadCard, new[]
                 {
                     (byte) BcrOperations.SubCommandReadCard.GetSegmentFromCard,
                     (byte) 0x00,
