@@ -32,7 +32,7 @@ namespace BusinessCardReaderPro
         }
 
         /// <summary>
-        /// Instance of BusinessCardCommunication class to facilitate BCR communication.
+        /// Instance of BusinessCardReaderCommunication class to facilitate BCR communication.
         /// </summary>
         private readonly BusinessCardReaderCommunication _bcc = new BusinessCardReaderCommunication(9112, 2);
 
@@ -148,7 +148,7 @@ namespace BusinessCardReaderPro
         #region UI actions
 
         /// <summary>
-        /// Clikcing the "Exit" context menu item should just close the application.
+        /// Clicking the "Exit" context menu item should just close the application.
         /// </summary>
         /// <param name="sender">The object which raised this event.</param>
         /// <param name="e">Arguments of the event.</param>
@@ -301,7 +301,7 @@ namespace BusinessCardReaderPro
         #region export to csv
 
         /// <summary>
-        /// Exports a parsed data file to a c sv file.
+        /// Exports a parsed data file to a CSV file.
         /// </summary>
         /// <param name="data">RDF structure retrieved from the card.</param>
         private void ExportToCsv(VCardRdfData data)
@@ -454,12 +454,10 @@ namespace BusinessCardReaderPro
 
         private void CopyToDirectory(VCardRdfData data)
         {
-            string fileName;
-
             // The name is built as "Family Given - Organisation", with characters that are not
             // allowed in file names turned into underscores. Two cards that give the same name
             // overwrite each other's files.
-            fileName = ToFileName(data.NameFamilyName + " " + data.NameGivenName + " - " + data.OrganisationOrganisationName);
+            string fileName = ToFileName(data.NameFamilyName + " " + data.NameGivenName + " - " + data.OrganisationOrganisationName);
             string vCard = CreateVCard(data, EncodingType.Utf8);
             File.WriteAllText(Path.Combine(_autoDestinationDirectory, fileName + ".vcf"), vCard);
             data.SaveDataToFile(Path.Combine(_autoDestinationDirectory, fileName + ".vcard-rdf"));
@@ -500,7 +498,7 @@ namespace BusinessCardReaderPro
         /// <summary>
         /// Returns the text unchanged for UTF-8 and converts it only for Windows-1252.
         /// </summary>
-        private string CtcE(string s, EncodingType type)
+        private string ConvertToEncoding(string s, EncodingType type)
         {
             if (type == EncodingType.Win1252)
                 return ConvertUTF8ToWin1252(s);
@@ -583,7 +581,7 @@ namespace BusinessCardReaderPro
         /// </summary>
         private string CreateVCard(VCardRdfData data, EncodingType type)
         {
-            string prefix = type == EncodingType.Win1252 ? "CHARSET=Windows-1252" : "CHARSET=utf-8";
+            string charset = type == EncodingType.Win1252 ? "CHARSET=Windows-1252" : "CHARSET=utf-8";
 
             StringBuilder sb = new StringBuilder(2000);
 
@@ -594,32 +592,32 @@ namespace BusinessCardReaderPro
             sb.AppendLine("VERSION:2.1");
 
             // formatted name
-            sb.AppendLine(string.Format("FN;{0}:{1}", prefix, CtcE(data.FormattedName, type)));
+            sb.AppendLine(string.Format("FN;{0}:{1}", charset, ConvertToEncoding(data.FormattedName, type)));
 
             // name
-            sb.AppendLine(string.Format("N;{0}:{1};{2};{3};{4};{5}", prefix, CtcE(data.NameFamilyName, type),
-                                        CtcE(data.NameGivenName, type), "", CtcE(data.NameHonorificPrefix, type),
-                                        CtcE(data.NameHonorificSuffix, type)));
+            sb.AppendLine(string.Format("N;{0}:{1};{2};{3};{4};{5}", charset, ConvertToEncoding(data.NameFamilyName, type),
+                                        ConvertToEncoding(data.NameGivenName, type), "", ConvertToEncoding(data.NameHonorificPrefix, type),
+                                        ConvertToEncoding(data.NameHonorificSuffix, type)));
 
             // email
             sb.AppendLine(string.Format("EMAIL:{0}", data.Email));
 
             // role
-            sb.AppendLine(string.Format("TITLE;{0}:{1}", prefix, CtcE(data.Role, type)));
+            sb.AppendLine(string.Format("TITLE;{0}:{1}", charset, ConvertToEncoding(data.Role, type)));
 
             // organization
-            sb.AppendLine(string.Format("ORG;{0}:{1};{2}", prefix, CtcE(data.OrganisationOrganisationName, type),
-                                        CtcE(data.OrganisationOrganisationUnit, type)));
+            sb.AppendLine(string.Format("ORG;{0}:{1};{2}", charset, ConvertToEncoding(data.OrganisationOrganisationName, type),
+                                        ConvertToEncoding(data.OrganisationOrganisationUnit, type)));
 
             // url
-            sb.AppendLine(string.Format("URL;WORK;{0}:{1}", prefix, CtcE(data.Url, type)));
+            sb.AppendLine(string.Format("URL;WORK;{0}:{1}", charset, ConvertToEncoding(data.Url, type)));
 
             // addresses
             foreach (Address address in data.Addresses)
             {
-                sb.AppendLine(string.Format("ADR;{0}:;;{1};{2};;{3};{4}", prefix, CtcE(address.StreetAddress, type),
-                                            CtcE(address.Locality, type), CtcE(address.PostalCode, type),
-                                            CtcE(address.CountryName, type)));
+                sb.AppendLine(string.Format("ADR;{0}:;;{1};{2};;{3};{4}", charset, ConvertToEncoding(address.StreetAddress, type),
+                                            ConvertToEncoding(address.Locality, type), ConvertToEncoding(address.PostalCode, type),
+                                            ConvertToEncoding(address.CountryName, type)));
             }
 
             // phone numbers
