@@ -24,20 +24,20 @@ namespace BusinessCardReaderHelper
 
                         foreach(string subKeyName in rk.GetSubKeyNames())
                         {
-                            double _tst = 0;
+                            double subKeyVersion = 0;
                             try
                             {
                                 // Parsed with en-US format so "16.0" reads as 16 on any machine;
                                 // non-numeric subkey names throw and are skipped, leaving 0.
-                                _tst = Convert.ToDouble(subKeyName, CultureInfo.CreateSpecificCulture("en-US").NumberFormat);
+                                subKeyVersion = Convert.ToDouble(subKeyName, CultureInfo.CreateSpecificCulture("en-US").NumberFormat);
                             }
                             catch
                             {
 
                             }
-                            if(_tst > version_no)
+                            if(subKeyVersion > version_no)
                             {
-                                version_no = _tst;
+                                version_no = subKeyVersion;
                             }
                         }
                         rk.Close();
