@@ -324,9 +324,7 @@ namespace BusinessCardReaderPro
             // A header line is written when the file is empty or none of its lines starts with
             // the current header. A file that holds other data gets the header appended once,
             // below that data.
-            if (allLines.Length == 0)
-                writeHeader = true;
-            else if (!Array.Exists(allLines, line => line.StartsWith(exportHeader)))
+            if (!Array.Exists(allLines, line => line.StartsWith(exportHeader)))
                 writeHeader = true;
 
             #endregion
